@@ -39,12 +39,12 @@ namespace WiimoteMouseControlWPF
             float screenHeight = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
 
             INPUT mouseInput = new INPUT();
-            mouseInput.mi.dx = ((int)Math.Round(x * (65535f / screenWidth), 0));
-            mouseInput.mi.dy = ((int)Math.Round(y * (65535f / screenHeight), 0));
-            mouseInput.mi.mouseData = 0;
+            mouseInput.u.mi.dx = ((int)Math.Round(x * (65535f / screenWidth), 0));
+            mouseInput.u.mi.dy = ((int)Math.Round(y * (65535f / screenHeight), 0));
+            mouseInput.u.mi.mouseData = 0;
             // Without ABSOLUTE the same dx and dy would be read as a relative offset from the
             // current cursor position.
-            mouseInput.mi.dwFlags = (int)MOUSEEVENTF.ABSOLUTE | (int)MOUSEEVENTF.MOVE;
+            mouseInput.u.mi.dwFlags = (int)MOUSEEVENTF.ABSOLUTE | (int)MOUSEEVENTF.MOVE;
             INPUT[] inputs = new INPUT[] { mouseInput };
             return SendInput(1, inputs, Marshal.SizeOf(mouseInput));
         }
@@ -56,15 +56,15 @@ namespace WiimoteMouseControlWPF
                 public static uint LeftClick()
         {
             INPUT mouseDownInput = new INPUT();
-            mouseDownInput.mi.dx = 0;
-            mouseDownInput.mi.dy = 0;
-            mouseDownInput.mi.mouseData = 0;
-            mouseDownInput.mi.dwFlags = (int)MOUSEEVENTF.LEFTDOWN;
+            mouseDownInput.u.mi.dx = 0;
+            mouseDownInput.u.mi.dy = 0;
+            mouseDownInput.u.mi.mouseData = 0;
+            mouseDownInput.u.mi.dwFlags = (int)MOUSEEVENTF.LEFTDOWN;
 
                         // INPUT is a struct, so this is a copy and changing its flags leaves the
                         // down event untouched.
                         INPUT mouseUpInput = mouseDownInput;
-            mouseUpInput.mi.dwFlags = (int)MOUSEEVENTF.LEFTUP;
+            mouseUpInput.u.mi.dwFlags = (int)MOUSEEVENTF.LEFTUP;
 
             INPUT[] inputs = new INPUT[] { mouseDownInput, mouseUpInput };
             return SendInput(2, inputs, Marshal.SizeOf(mouseDownInput));
@@ -73,13 +73,13 @@ namespace WiimoteMouseControlWPF
                 public static uint RightClick()
         {
             INPUT mouseDownInput = new INPUT();
-            mouseDownInput.mi.dx = 0;
-            mouseDownInput.mi.dy = 0;
-            mouseDownInput.mi.mouseData = 0;
-            mouseDownInput.mi.dwFlags = (int)MOUSEEVENTF.RIGHTDOWN;
+            mouseDownInput.u.mi.dx = 0;
+            mouseDownInput.u.mi.dy = 0;
+            mouseDownInput.u.mi.mouseData = 0;
+            mouseDownInput.u.mi.dwFlags = (int)MOUSEEVENTF.RIGHTDOWN;
 
                         INPUT mouseUpInput = mouseDownInput;
-            mouseUpInput.mi.dwFlags = (int)MOUSEEVENTF.RIGHTUP;
+            mouseUpInput.u.mi.dwFlags = (int)MOUSEEVENTF.RIGHTUP;
 
             INPUT[] inputs = new INPUT[] { mouseDownInput, mouseUpInput };
             return SendInput(2, inputs, Marshal.SizeOf(mouseDownInput));
@@ -92,10 +92,10 @@ namespace WiimoteMouseControlWPF
                 public static uint MouseInputLeftButtonDown()
         {
             INPUT mouseDownInput = new INPUT();
-            mouseDownInput.mi.dx = 0;
-            mouseDownInput.mi.dy = 0;
-            mouseDownInput.mi.mouseData = 0;
-            mouseDownInput.mi.dwFlags = (int)MOUSEEVENTF.LEFTDOWN;
+            mouseDownInput.u.mi.dx = 0;
+            mouseDownInput.u.mi.dy = 0;
+            mouseDownInput.u.mi.mouseData = 0;
+            mouseDownInput.u.mi.dwFlags = (int)MOUSEEVENTF.LEFTDOWN;
 
             INPUT[] inputs = new INPUT[] { mouseDownInput };
             return SendInput(1, inputs, Marshal.SizeOf(mouseDownInput));
@@ -104,10 +104,10 @@ namespace WiimoteMouseControlWPF
                 public static uint MouseInputLeftButtonUp()
         {
             INPUT mouseDownInput = new INPUT();
-            mouseDownInput.mi.dx = 0;
-            mouseDownInput.mi.dy = 0;
-            mouseDownInput.mi.mouseData = 0;
-            mouseDownInput.mi.dwFlags = (int)MOUSEEVENTF.LEFTUP;
+            mouseDownInput.u.mi.dx = 0;
+            mouseDownInput.u.mi.dy = 0;
+            mouseDownInput.u.mi.mouseData = 0;
+            mouseDownInput.u.mi.dwFlags = (int)MOUSEEVENTF.LEFTUP;
 
             INPUT[] inputs = new INPUT[] { mouseDownInput };
             return SendInput(1, inputs, Marshal.SizeOf(mouseDownInput));
@@ -199,9 +199,11 @@ namespace WiimoteMouseControlWPF
         /// </summary>
         private void UpdateWiimoteState(WiimoteChangedEventArgs args)
         {
-            // Raw infrared midpoint values are passed straight through as cursor pixels, with no
-            // scaling to the screen size.
-            this.SetMouseCursor = new System.Drawing.Point(wiimoteState.IRState.RawMidX, wiimoteState.IRState.RawMidY);
+            // The raw infrared midpoint is in the camera's 1024x768 pixels, so it is scaled to the
+            // primary screen; X is flipped, as the camera sees the bar move against the pointing.
+            this.SetMouseCursor = new System.Drawing.Point(
+                (int)((1 - wiimoteState.IRState.RawMidX / 1024f) * System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width),
+                (int)(wiimoteState.IRState.RawMidY / 768f * System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height));
             this.HomeButton = wiimoteState.ButtonState.Home;
             this.AButton = wiimoteState.ButtonState.A;
             this.BButton = wiimoteState.ButtonState.B;
@@ -361,18 +363,25 @@ namespace WiimoteMouseControlWPF
 
                 /// <summary>
                 /// INPUT mirrors the native union: the type tag is followed by the mouse, keyboard
-                /// and hardware variants, which all share the same offset.
+                /// and hardware variants, which all share the same offset. Sequential layout puts
+                /// that offset where the native struct has it, 4 in a 32-bit process and 8 in a
+                /// 64-bit one.
                 /// </summary>
-                [StructLayout(LayoutKind.Explicit)]
+                [StructLayout(LayoutKind.Sequential)]
         private struct INPUT
         {
-            [FieldOffset(0)]
             public int type;
-            [FieldOffset(4)]
+            public INPUTUNION u;
+        }
+
+                [StructLayout(LayoutKind.Explicit)]
+        private struct INPUTUNION
+        {
+            [FieldOffset(0)]
             public MOUSEINPUT mi;
-            [FieldOffset(4)]
+            [FieldOffset(0)]
             public KEYBDINPUT ki;
-            [FieldOffset(4)]
+            [FieldOffset(0)]
             public HARDWAREINPUT hi;
         }
 

@@ -1,6 +1,6 @@
 // A plain stand-in for WiimoteLib and the Wii Remote it reads over Bluetooth, which these
 // machines lack: the remote is always found, and its reports carry a state that only SetRumble
-// and SetLEDs change, so the pointer rests at (0, 0) and no button is ever pressed.
+// and SetLEDs change, so the infrared midpoint rests at (0, 0) and no button is ever pressed.
 using System;
 using System.Threading;
 
