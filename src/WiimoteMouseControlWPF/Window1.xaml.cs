@@ -14,7 +14,7 @@ namespace WiimoteMouseControlWPF
         Wiimote wiimote = new Wiimote();
         private System.Windows.Forms.NotifyIcon m_notifyIcon;
 
-        private System.Threading.Mutex m = new System.Threading.Mutex();
+        private System.Threading.Mutex wiimoteStateMutex = new System.Threading.Mutex();
 
         private int mouseLeftButtonDown_NumberOfTimes = 0;
         private int mouseLeftButtonUp_NumberOfTimes = 0;
@@ -183,12 +183,12 @@ namespace WiimoteMouseControlWPF
         /// </summary>
         private void wiimote_WiimoteChanged(object sender, WiimoteChangedEventArgs args)
         {
-            m.WaitOne();
+            wiimoteStateMutex.WaitOne();
             wiimoteState = args.WiimoteState;
             // Send is the highest dispatcher priority, so pointer updates are not queued behind
             // rendering or input work.
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send, new UpdateWiimoteStateDelegate(UpdateWiimoteState), args);
-            m.ReleaseMutex();
+            wiimoteStateMutex.ReleaseMutex();
         }
 
         private delegate void UpdateWiimoteStateDelegate(WiimoteChangedEventArgs args);
