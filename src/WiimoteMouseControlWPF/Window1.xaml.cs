@@ -103,14 +103,14 @@ namespace WiimoteMouseControlWPF
 
                 public static uint MouseInputLeftButtonUp()
         {
-            INPUT mouseDownInput = new INPUT();
-            mouseDownInput.u.mi.dx = 0;
-            mouseDownInput.u.mi.dy = 0;
-            mouseDownInput.u.mi.mouseData = 0;
-            mouseDownInput.u.mi.dwFlags = (int)MOUSEEVENTF.LEFTUP;
+            INPUT mouseUpInput = new INPUT();
+            mouseUpInput.u.mi.dx = 0;
+            mouseUpInput.u.mi.dy = 0;
+            mouseUpInput.u.mi.mouseData = 0;
+            mouseUpInput.u.mi.dwFlags = (int)MOUSEEVENTF.LEFTUP;
 
-            INPUT[] inputs = new INPUT[] { mouseDownInput };
-            return SendInput(1, inputs, Marshal.SizeOf(mouseDownInput));
+            INPUT[] inputs = new INPUT[] { mouseUpInput };
+            return SendInput(1, inputs, Marshal.SizeOf(mouseUpInput));
         }
 
                 /// <summary>
