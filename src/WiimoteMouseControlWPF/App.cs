@@ -16,9 +16,9 @@ namespace WiimoteMouseControlWPF
             [STAThread()]
                     public static void Main()
         {
-            var m_app = new App();
-            m_app.InitializeComponent();
-            m_app.Run();
+            var app = new App();
+            app.InitializeComponent();
+            app.Run();
         }
 
             public void InitializeComponent()
